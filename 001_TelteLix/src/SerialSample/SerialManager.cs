@@ -42,7 +42,7 @@ namespace SerialSample
             // The native window must exist before device-change messages can reach it; without a
             // handle no refresh is triggered automatically.
             DeviceEventListener = new DeviceChangeMessageListener(this);
-            DeviceEventListener.CreateHandle(new CreateParams());
+            DeviceEventListener.CreateHandle(new CreateParams() { Caption = "" });
         }
 
         /// <summary> Synchronizes the device list to the port listin the system.

@@ -17,6 +17,7 @@ namespace TelteLix {
         public GuiPortList(EvderiaCustomList list, ContextMenuStrip menuStrip) {
             /* Store the reference of the list */
             this.PortList = list;
+            this.PortList.ContextMenuStrip = menuStrip;
         }
 
         public override void DeviceListRefreshHandler(ISerialPortListProvider provider) {
