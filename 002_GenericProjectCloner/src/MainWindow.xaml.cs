@@ -2150,6 +2150,7 @@ namespace GenericProjectCloner
 
         private void ButtonSaveSourcePathAsDefault_Click(object sender, RoutedEventArgs e)
         {
+            Utils.SetUserSetting("LastSourcePath", TextBoxSelectSourcePath.Text);
         }
         
         private void ButtonOpenDestPath_Click(object sender, RoutedEventArgs e)
@@ -2181,6 +2182,22 @@ namespace GenericProjectCloner
 
         private void ButtonOpenIARDestPath_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                string workspaceName = TextBoxAppName.Text + ".eww";
+                foreach (string s in Utils.DirSearch(System.IO.Path.Combine(TextBoxSelectDestPath.Text, TextBoxAppName.Text), workspaceName))
+                {
+                    if (s.ToLower().EndsWith(workspaceName.ToLower()))
+                    {
+                        Utils.OpenFile(s);
+                        break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.AppendLog(Environment.NewLine + ex.Message + Environment.NewLine + ex.StackTrace);
+            }
         }
 
         private void ButtonStartAll_Click(object sender, RoutedEventArgs e)
@@ -2534,7 +2551,7 @@ namespace GenericProjectCloner
 
                 if (asyncComboBoxSelectAppSelectedItem != "" && asyncComboConfSelectedItem != null)
                 {
-                    string appName = asyncComboBoxSelectAppSelectedItem;
+                    string appName = asyncComboAppSelectedItem.App;
                     string confFind = asyncComboConfSelectedItem.Conf;
                     string keyIde = asyncComboConfSelectedItem.IDE;
                     string keyApp = asyncComboConfSelectedItem.App;

@@ -1185,6 +1185,8 @@ namespace GenericProjectCloner
 
         public static void SetEnvVar(string name, string value) 
         { 
+            Environment.SetEnvironmentVariable(name, value, EnvironmentVariableTarget.User);
+            Environment.SetEnvironmentVariable(name, value);
         }
 
         
