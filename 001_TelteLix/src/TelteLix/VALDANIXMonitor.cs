@@ -48,7 +48,7 @@ namespace TelteLix
         /// Messages come on the ports' own threads; one lock keeps the networks consistent while
         /// a message is applied and the node list is told.
         /// </summary>
-        private void port_PortMessage(IPort port, SerialMessage message)
+        internal void port_PortMessage(IPort port, SerialMessage message)
         {
             lock (this)
             {
