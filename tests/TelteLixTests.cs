@@ -68,7 +68,6 @@ namespace Tests
         {
             EvderiaCustomList list = new EvderiaCustomList();
             ContextMenuStrip menu = new ContextMenuStrip();
-            new GuiPortList(list, menu).UpdateList(manager);
             manager.ComList.Add(port.Name, port);
 
             new GuiPortList(list, menu).UpdateList(manager);
