@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using SerialSample;
 using TelteLix;
@@ -70,7 +71,8 @@ namespace Tests
             ContextMenuStrip menu = new ContextMenuStrip();
             manager.ComList.Add(port.Name, port);
 
-            new GuiPortList(list, menu).UpdateList(manager);
+            GuiPortList gui = new GuiPortList(list, menu);
+            gui.UpdateList(manager);
 
             PortListControl item = list.Controls.Cast<PortListControl>().Single();
             Assert.Equal(new[] { "", "/nonexistent/ttyTEST", "Closed", "Unknwon Board" }, texts(item));
@@ -79,6 +81,28 @@ namespace Tests
                 .Invoke(stateLabel, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0) });
             Assert.Same(item, list.ClickedItem);
             Assert.Same(menu, stateLabel.ContextMenuStrip);
+
+            port.Unplug();
+            Thread.Sleep(300);
+            gui.UpdateList(manager);
+            Assert.Equal(PortState.Unplugged, port.State);
+            Assert.Empty(list.Controls);
+        }
+
+        [Fact]
+        public void NewPortIsReadyWhileThePoolIsBusy()
+        {
+            ManualResetEvent release = new ManualResetEvent(false);
+            AutoResetEvent started = new AutoResetEvent(false);
+            // Every idle pool thread is kept waiting, so the port's own work items queue up.
+            do
+                ThreadPool.QueueUserWorkItem(delegate { started.Set(); release.WaitOne(); });
+            while (started.WaitOne(100));
+
+            Port busy = new Port("/nonexistent/ttyBUSY");
+            release.Set();
+
+            Assert.Equal(57600, busy.BaudRate);
         }
 
         [Fact]

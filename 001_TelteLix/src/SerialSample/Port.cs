@@ -80,7 +80,9 @@ namespace SerialSample
             // Set before any handler can subscribe, so this first state change reaches nobody.
             State = PortState.Closed;
             StartSerialPort(Name);
-            Thread.Sleep(100);
+            // Waits until the pool has built the serial port object, so the port can be used on return.
+            while (SerialPort == null)
+                Thread.Sleep(100);
         }
         private void StartSerialPort(string name)
         {
@@ -127,8 +129,8 @@ namespace SerialSample
 
         }
         /// <summary>
-        /// Raises DTR, then RTS, and blocks until the device answers with DSR and CTS; with no
-        /// device on the line these loops never end.
+        /// Raises DTR, then RTS, and waits for the device to answer with DSR and CTS; each wait
+        /// gives up after WriteTimeout, so a line with no device still returns.
         /// </summary>
         public void SetDtrRtsPort()
         {
@@ -143,7 +145,7 @@ namespace SerialSample
                 try
                 {
                     // wait until the device sets the DSR flag
-                    while (!SerialPort.DsrHolding)
+                    for (int waited = 0; !SerialPort.DsrHolding && waited < SerialPort.WriteTimeout; waited += 100)
                     {
                         Thread.Sleep(100);
                     }
@@ -153,7 +155,7 @@ namespace SerialSample
                 try
                 {
                     // wait until the device sets the CTS flag
-                    while (!SerialPort.CtsHolding)
+                    for (int waited = 0; !SerialPort.CtsHolding && waited < SerialPort.WriteTimeout; waited += 100)
                     {
                         Thread.Sleep(100);
                     }
@@ -240,8 +242,8 @@ namespace SerialSample
             State = PortState.Unplugged;
         }
         /// <summary>
-        /// Up to three attempts; a failure leaving the port open does not use up an attempt, so the
-        /// loop can run until the port closes.
+        /// Up to three attempts; a failure that left the port open closes it, so every failure uses
+        /// up an attempt and the next one starts afresh.
         /// </summary>
         public void Open()
         {
@@ -264,6 +266,8 @@ namespace SerialSample
                     // the retry logic still runs.
                     if (!ex.StackTrace.Contains("SetBufferSizes")) //ignore this error that seems to occur with some dongles
                         AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_ERROR, this, ex.Message));
+                    if (SerialPort.IsOpen)
+                        SerialPort.Close();
                     if (!SerialPort.IsOpen)
                     {
                         State = PortState.Closed;
@@ -275,7 +279,7 @@ namespace SerialSample
         }
         /// <summary>
         /// Runs on its own thread; the 100 ms delay comes before closing, and Closed is set even if
-        /// Close throws.
+        /// Close throws, unless the port was unplugged meanwhile.
         /// </summary>
         public void CloseAsync()
         {
@@ -288,7 +292,8 @@ namespace SerialSample
             {
                 
             }
-            State = PortState.Closed;
+            if (State != PortState.Unplugged)
+                State = PortState.Closed;
         }
         /// <summary>
         /// Returns right away; State becomes Closed later, on the background thread.
@@ -340,7 +345,7 @@ namespace SerialSample
             {
                 SerialPort.Write(message);
             }
-            catch (Exception) { }
+            catch (Exception e) { AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_ERROR, this, e.Message)); }
 
         }
         public void setDefaultParameters()

@@ -24,20 +24,6 @@ namespace TelteLix
         private void OpenPort(Object portObj)
         {
             IPort port = portObj as IPort;
-            // A new Port builds its serial port on the thread pool; until it exists BaudRate
-            // throws, and Open would fail outside its own error handling.
-            while (true)
-            {
-                try
-                {
-                    int baudRate = port.BaudRate;
-                    break;
-                }
-                catch (NullReferenceException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
             port.Open();
         }
     }

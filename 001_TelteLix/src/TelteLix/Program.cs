@@ -50,14 +50,15 @@ namespace TelteLix
                     CurrentForm.WindowState = FormWindowState.Normal;
                     break;
             }
-            // An exception escaping the message loop ends Main quietly instead of showing an
-            // unhandled-exception dialog.
+            // An exception escaping the message loop is shown before Main ends, so its cause is
+            // not lost.
             try
             {
                 Application.Run(CurrentForm);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString(), "TelteLix");
                 return;
             }
             

@@ -165,6 +165,7 @@ namespace ZentaTec
         {
             this.ResetScrollBar();
             this.Invalidate();
+            base.OnResize(e);
         }
 
 
