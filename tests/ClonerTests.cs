@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GenericProjectCloner;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
@@ -27,11 +29,11 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsWithoutDeclarationOrFileKeepNoProject()
+        public void SettingsWithoutDeclarationAreReadAndNoFileGivesNone()
         {
             string path = tempFile("ProjectCloner.xml", "<settings><stack name=\"s\"><tree_filters_folders><filter name=\"iar\" type=\"allow\"/></tree_filters_folders></stack></settings>");
 
-            Assert.Empty(new StackLoader().Load(path).TreeFilterNodesFolders);
+            Assert.Equal("iar", new StackLoader().Load(path).TreeFilterNodesFolders.Single().Name);
             Assert.Null(new StackLoader().Load(path + ".missing"));
         }
 
@@ -45,6 +47,8 @@ namespace Tests
             Assert.Equal("dev_composite_hid_mouse_keyboard_bm", app.ToString());
             Assert.Equal("IAR_debug", conf.ToString());
             Assert.Equal("IAR_Demo_Debug", full.ToString());
+            Assert.Equal("IAR_debug", new ComboItem("", "Debug", "IAR", "", "conf").ToString());
+            Assert.Equal("IAR_debug", new ComboItem("usb__host", "usb_host_debug", "IAR", "", "conf").ToString());
         }
 
         [Fact]
@@ -66,6 +70,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ReferencedPathsKeepTheirPlaceBelowTheSourceFolder()
+        {
+            string sdk = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "sdk");
+            string ewp = tempFile("app.ewp", "<?xml version=\"1.0\"?><project><file><name>$PROJ_DIR$/../src/main.c</name></file>"
+                + "<file><name>$PROJ_DIR$/../../sdk_2/x.c</name></file></project>");
+            List<string> sources = new List<string>(), dests = new List<string>();
+
+            new TreeNodeExReader(ewp, XmlType.IAR).Node.CopyOnlyEwpFiles(sdk, Path.Combine(sdk, "app"), "/out", "", false,
+                ref sources, ref dests, new List<string>(), new List<string>(), false);
+
+            Assert.Equal(new[] { Path.Combine(sdk, "src", "main.c"), Path.Combine(Path.GetDirectoryName(sdk), "sdk_2", "x.c") }, sources);
+            Assert.Equal(new[] { "/out/src/main.c", "/out" }, dests);
+        }
+
+        [Fact]
         public void UserSettingsAreSavedAndReadBack()
         {
             string path = tempFile("settings.log", "");
@@ -77,6 +96,44 @@ namespace Tests
             Assert.Equal("D:\\SDK_2", Utils.GetUserSetting(path, "LastSourcePath"));
             Assert.Equal("C:\\Temp", Utils.GetUserSetting(path, "LastDestPath"));
             Assert.Equal("", Utils.GetUserSetting(path + ".missing", "LastSourcePath"));
+
+            File.WriteAllText(path, "LastDestPath:C:\\Temp\nLastSourcePath\nWidth:3\n");
+            Utils.SetUserSetting(path, "LastSourcePath", "C:\\SDK");
+            Assert.Equal("C:\\SDK", Utils.GetUserSetting(path, "LastSourcePath"));
+            Assert.Equal("3", Utils.GetUserSetting(path, "Width"));
+        }
+
+        [Fact]
+        public void FilesAreFoundOnceAndRewrittenInPlace()
+        {
+            string ewp = tempFile("app.ewp", "<name>old</name>");
+            string folder = Path.GetDirectoryName(ewp);
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "sub", "lib.ewp"), "");
+            File.WriteAllText(Path.Combine(folder, "sub", ".project"), "");
+            List<string> found = new List<string>();
+
+            Utils.SearchFilesInDir(folder, ref found, "*.ewp;.project", true);
+            new Utils().ReplaceInFile(ewp, "old", "new");
+
+            Assert.Equal(3, found.Count);
+            Assert.Equal(3, found.Distinct().Count());
+            Assert.Equal("<name>new</name>", File.ReadAllText(ewp));
+            Assert.Equal(new[] { ewp }, Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void RegistrySearchLooksInEverySubkey()
+        {
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ClonerTests\A\C").SetValue("SdkPath", "C:\\SDK");
+            string found = "", missing = "";
+
+            Utils.SearchInRegistry(@"SOFTWARE\ClonerTests", "SdkPath", ref found);
+            Utils.SearchInRegistry(@"SOFTWARE\ClonerTests\Missing", "SdkPath", ref missing);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ClonerTests");
+
+            Assert.Equal("C:\\SDK", found);
+            Assert.Equal("", missing);
         }
     }
 }

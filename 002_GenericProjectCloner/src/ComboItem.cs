@@ -56,14 +56,14 @@ namespace GenericProjectCloner
         {
             string result = "";
 
-            // Only the "app" check ignores case; "conf" is compared case-sensitively, so a Type of
-            // "Conf" falls through to the full IDE_AppConf form.
+            // The "app" and "conf" checks ignore case; any other Type gives the full IDE_AppConf
+            // form.
             if (Type.ToLower() == "app".ToLower())
             {
                 result = GetAppName();
             }
             else
-            if (Type == "conf".ToLower())
+            if (Type.ToLower() == "conf".ToLower())
             {
                 result = GetConfName();
             }
@@ -96,7 +96,7 @@ namespace GenericProjectCloner
             string result = Conf.Replace("+", "_").Replace("\\", "_").ToLower();
 
             string name = GetAppName();
-            foreach (string a in name.Split('_'))
+            foreach (string a in name.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries))
             {
                 // Each underscore-separated part of the app name is cut out of the conf name, e.g.
                 // app "usb_host" and conf "usb_host_debug" leave "debug".

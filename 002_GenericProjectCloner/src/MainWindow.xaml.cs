@@ -2542,7 +2542,7 @@ namespace GenericProjectCloner
                 {
                     if ((asyncTextBoxSelectSourcePathText.ToLower() == asyncTextBoxSelectDestPathText.ToLower()) ||
                         (asyncTextBoxSelectSourcePathText.ToLower() == parentFolderOfSourcePath.ToLower()) ||
-                        ((asyncTextBoxSelectDestPathText.ToLower().Contains(System.IO.Path.Combine(asyncTextBoxSelectSourcePathText, "").ToLower()))))
+                        ((asyncTextBoxSelectDestPathText.ToLower().Contains((asyncTextBoxSelectSourcePathText.TrimEnd(Utils.PathSeparatorChar) + Utils.PathSeparator).ToLower()))))
                     {
                         UpdateLogAsync(@"Clone process failed. Source and Destination paths are the same. Destination folder must be changed.");
                         return;

@@ -121,15 +121,10 @@ namespace GenericProjectCloner
                 if (xmlDocument != null)
                 {
                     StackNode = new StackNode();
-                    // Assumes the first node is the XML declaration and the root element is its
-                    // next sibling; a file without a declaration, or with a comment first, does
-                    // not reach "settings" and yields an empty StackNode.
-                    XmlNode xmlParentNode = xmlDocument.FirstChild;
+                    // The root element is read whether or not a declaration or comment comes first.
+                    XmlNode xmlParentNode = xmlDocument.DocumentElement;
                     if (xmlParentNode != null)
                     {
-                        // If the document has only one top-level node this is null and the next
-                        // line throws, which the catch turns into an empty StackNode.
-                        xmlParentNode = xmlParentNode.NextSibling;
                         if (xmlParentNode.Name.ToLower() == "settings".ToLower())
                         {
                             if (xmlParentNode.ChildNodes != null)

@@ -197,7 +197,7 @@ namespace GenericProjectCloner
                         // The destination keeps the source layout below threadFolder. The +1 skips
                         // the separator. If the source lies outside threadFolder, the suffix stays
                         // "" and the destination becomes confDestPathFolder itself.
-                        if (sourcePath.ToLower().Contains(threadFolder.ToLower()))
+                        if (sourcePath.ToLower().StartsWith(threadFolder.ToLower() + Utils.PathSeparator))
                         {
                             destPathRelativeToSourceRoot = sourcePath.Substring(threadFolder.Length + 1);
                         }

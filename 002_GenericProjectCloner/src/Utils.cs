@@ -354,7 +354,7 @@ namespace GenericProjectCloner
                         if (recursive)
                         {
                             foreach (string subDir in Directory.GetDirectories(sDir))
-                                SearchFilesInDir(subDir, ref listView, strFilter, recursive);
+                                SearchFilesInDir(subDir, ref listView, filter, recursive);
                         }
 
                         //Take out the Subdirs and search for files
@@ -589,8 +589,10 @@ namespace GenericProjectCloner
                                 }
                             }
                         }
+                        subKey.Close();
                     }
                 }
+                rootKey.Close();
             }
         }
         /// <summary>
@@ -739,6 +741,10 @@ namespace GenericProjectCloner
             if (result == "")
             {
                 RegistryKey Key1 = Registry.LocalMachine.OpenSubKey(name);
+                if (Key1 == null)
+                {
+                    return;
+                }
                 String[] Key1Names = Key1.GetSubKeyNames();
 
                 foreach (String subkey in Key1Names)
@@ -760,16 +766,18 @@ namespace GenericProjectCloner
                                 }
                             }
                         }
+                        SKey.Close();
                     }
-                    if (result != "")
+                    if (result == "")
                     {
-                        SearchInRegistry(name + subkey, search, ref result);
+                        SearchInRegistry(name + Utils.PathSeparator + subkey, search, ref result);
                     }
                     else
                     {
                         break;
                     }
                 }
+                Key1.Close();
             }
         }
 
@@ -806,6 +814,7 @@ namespace GenericProjectCloner
                     if (filterName == k)
                     {
                         string value = rootKey.GetValue(k).ToString();
+                        rootKey.Close();
                         return value;
                     }
                 }
@@ -813,6 +822,7 @@ namespace GenericProjectCloner
                 string[] keyList;
 
                 keyList = rootKey.GetSubKeyNames();
+                rootKey.Close();
 
                 string subvalue = "";
                 foreach (string k in keyList)
@@ -854,12 +864,11 @@ namespace GenericProjectCloner
 
         /// <summary>
         /// Returns the last path segment, ignoring one trailing separator. For example, "C:\a\b\"
-        /// gives "b". A path with no separator returns all but its first character, and an empty
-        /// path throws.
+        /// gives "b". A path with no separator is returned whole, and an empty path throws.
         /// </summary>
         public static string GetLastDirectory(string path)
         {
-            int start = 0;
+            int start = -1;
             int end = path.Length;
 
             if (path[path.Length - 1] == Utils.PathSeparatorChar)
@@ -991,7 +1000,7 @@ namespace GenericProjectCloner
                 if (text != null)
                 {
                     text = text.Replace(regex, content);
-                    Utils.SaveFile(filePath, text);
+                    Utils.SaveFile(filePath, text, false);
                 }
             }
         }
@@ -1268,8 +1277,8 @@ namespace GenericProjectCloner
                     }
                     else if (current_line == name)
                     {
+                        result.AppendLine(name + ":" + value);
                         already_exist = true;
-                        break;
                     }
                 }
             }
