@@ -2239,7 +2239,7 @@ namespace GenericProjectCloner
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgWorker_RunWorkerCompleted);
 
                 // ToString on the selected items throws when either combo is empty; the catch
-                // below then only logs.
+                // below then logs and unlocks the UI as a finished clone does.
                 asyncComboBoxSelectAppSelectedItem = ComboBoxSelectApp.SelectedItem.ToString();
                 asyncComboAppSelectedItem = ComboBoxSelectApp.SelectedItem as ComboItem;
                 asyncComboConfSelectedItem = ComboBoxSelectConf.SelectedItem as ComboItem;
@@ -2261,6 +2261,7 @@ namespace GenericProjectCloner
             {
                 string log = Environment.NewLine + ex.Message + Environment.NewLine + ex.StackTrace;
                 Utils.AppendLog(log);
+                bgWorker_RunWorkerCompleted(null, null);
             }
         }
 
