@@ -202,13 +202,13 @@ namespace SerialSample
                 if (Properties[name.ToLower()].Value != value)
                 {
                     Properties[name.ToLower()].Value = value;
-                    AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_PROPERTY_VALUE, this, name.ToLower() as String));
+                    AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_PROPERTY_VALUE, this, name.ToLower()));
                 }
             }
             else
             {
                 Properties.Add(name.ToLower(), new PortProperty(name.ToLower(),value));
-                AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_PROPERTY_VALUE, this, name.ToLower() as String));
+                AddToPendingMessages(new SerialMessage(SerialMessageTypes.PORT_PROPERTY_VALUE, this, name.ToLower()));
             }
         }
         private void SerialPort_PinChanged(object sender, SerialPinChangedEventArgs e)

@@ -32,7 +32,7 @@ namespace ZentaTec
         private int topIndex;
         private int itemWidth;
         private IContainer components;
-        private System.Drawing.Color backColor = Color.FromArgb((int)(Byte)255, (int)(Byte)255, (int)(Byte)255);
+        private System.Drawing.Color backColor = Color.FromArgb(255, 255, 255);
 
         private List<String> Lines = new List<String>();
         #region Constructors
@@ -100,7 +100,7 @@ namespace ZentaTec
             {
                 int v = vScroll.Value;
                 // One standard wheel notch (delta 120) moves about 17 pixels: 120 / 7.
-                v -= (e.Delta / 7);
+                v -= (e.Delta / vScrollWheelTickFactor);
                 if (v < vScroll.Minimum) vScroll.Value = vScroll.Minimum;
                 else if (v > scrollParameters.Height) vScroll.Value = scrollParameters.Height;
                 else vScroll.Value = v;
@@ -141,7 +141,7 @@ namespace ZentaTec
             // makes the reachable top equal Height.
             vScroll.Maximum = scrollParameters.Height + stepSize - 1;
             vScroll.LargeChange = stepSize;
-            vScroll.SmallChange = vScroll.LargeChange / 5;
+            vScroll.SmallChange = vScroll.LargeChange / vScrollSmallChangeFactor;
             if (lineList.Height > this.ClientSize.Height)
             {
                 vScroll.Visible = true;
