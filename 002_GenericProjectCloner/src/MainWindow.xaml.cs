@@ -249,7 +249,7 @@ namespace GenericProjectCloner
             {
                 if (this.TextBoxAppName != null)
                 {
-                    string folderPath = TextBoxSelectDestPath.Text as string;
+                    string folderPath = TextBoxSelectDestPath.Text;
                     string clonedAppName = TextBoxAppName.Text;
                     folderPath = System.IO.Path.Combine(folderPath, clonedAppName);
                     if (System.IO.Directory.Exists(folderPath) && (clonedAppName != ""))
@@ -1079,8 +1079,8 @@ namespace GenericProjectCloner
 
                 // Taken before the boxes are cleared, because clearing them raises
                 // SelectionChanged, which overwrites the async selections.
-                ComboItem projSelectedIndex = asyncComboAppSelectedItem;
-                ComboItem projConfSelectedIndex = asyncComboConfSelectedItem;
+                ComboItem projSelectedItem = asyncComboAppSelectedItem;
+                ComboItem projConfSelectedItem = asyncComboConfSelectedItem;
 
                 // Dispatcher processing is suspended while the items are rebuilt, so no queued
                 // work runs against a half-filled list.
@@ -1213,11 +1213,11 @@ namespace GenericProjectCloner
 
                     }
 
-                    if (projSelectedIndex != null)
+                    if (projSelectedItem != null)
                     {
                         for (int i = 0; i < ComboBoxSelectApp.Items.Count; i++)
                         {
-                            if (ComboBoxSelectApp.Items[i] is ComboItem && (ComboBoxSelectApp.Items[i] as ComboItem).App == (projSelectedIndex ).App)
+                            if (ComboBoxSelectApp.Items[i] is ComboItem && (ComboBoxSelectApp.Items[i] as ComboItem).App == projSelectedItem.App)
                             {
                                 ComboBoxSelectApp.SelectedIndex = i;
                                 break;
@@ -1225,11 +1225,11 @@ namespace GenericProjectCloner
                         }
                     }
 
-                    if (projConfSelectedIndex != null)
+                    if (projConfSelectedItem != null)
                     {
                         for (int i = 0; i < ComboBoxSelectConf.Items.Count; i++)
                         {
-                            if (ComboBoxSelectConf.Items[i] is ComboItem && (ComboBoxSelectConf.Items[i] as ComboItem).FilePath == projConfSelectedIndex.FilePath)
+                            if (ComboBoxSelectConf.Items[i] is ComboItem && (ComboBoxSelectConf.Items[i] as ComboItem).FilePath == projConfSelectedItem.FilePath)
                             {
                                 ComboBoxSelectConf.SelectedIndex = i;
                                 break;
@@ -1289,7 +1289,7 @@ namespace GenericProjectCloner
         /// argument marks the restarted process, so a refused elevation does not start another
         /// restart.
         /// </summary>
-        public void RequestAdmin1()
+        public void RestartAsAdmin()
         {
             string[] args = Environment.GetCommandLineArgs();
             string adminArg = "";
@@ -1605,7 +1605,7 @@ namespace GenericProjectCloner
         {
             try
             {
-                string folderPath = TextBoxSelectSourcePath.Text as string;
+                string folderPath = TextBoxSelectSourcePath.Text;
                 string newFolderPath = Utils.BrowseFolder(folderPath);
                 // The combos are cleared with dispatcher processing suspended, so the selection
                 // handlers do not work against a half-cleared list while the new path is applied.
@@ -1965,7 +1965,7 @@ namespace GenericProjectCloner
         {
             try
             {
-                string folderPath = TextBoxSelectDestPath.Text as string;
+                string folderPath = TextBoxSelectDestPath.Text;
                 string newFolderPath = Utils.BrowseFolder(folderPath);
                 if ((newFolderPath != null) && (newFolderPath != "") && (Directory.Exists(newFolderPath)))
                 {
@@ -2013,11 +2013,11 @@ namespace GenericProjectCloner
             {
                 CheckDestFolderExist();
 
-                string x = TextBoxSelectDestPath.Text;
+                string destPath = TextBoxSelectDestPath.Text;
 
-                if (x != null)
+                if (destPath != null)
                 {
-                    if ((x != "") && (x.Contains(":"+ Utils.PathSeparator)) && (ComboBoxSelectConf.Items.Count != 0))
+                    if ((destPath != "") && (destPath.Contains(":"+ Utils.PathSeparator)) && (ComboBoxSelectConf.Items.Count != 0))
                     {
                         if (TextBoxAppName.Text != "")
                         {
@@ -2157,7 +2157,7 @@ namespace GenericProjectCloner
         {
             try
             {
-                var folderPath = TextBoxSelectDestPath.Text as string;
+                var folderPath = TextBoxSelectDestPath.Text;
                 var appName = TextBoxAppName.Text;
                 string outputPath = System.IO.Path.Combine(folderPath, appName);
                 string outputFullName = outputPath;

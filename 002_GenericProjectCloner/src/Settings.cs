@@ -222,14 +222,10 @@ namespace GenericProjectCloner
                                         // any case; a missing attribute reads as "" and so gives
                                         // false.
                                         StackNode.AppUseEnvVar = GetAttribute(item, "use_env_var").ToLower() == "true".ToLower();
-                                        string el = GetAttribute(item, "expert_mode");
-                                        StackNode.AppExpertMode = el.ToLower() == "true".ToLower();
-                                        string oi = GetAttribute(item, "original_folder");
-                                        StackNode.AppOriginalFolder = oi.ToLower() == "true".ToLower();
-                                        string debug = GetAttribute(item, "debug");
-                                        StackNode.ShowDebugLog = debug.ToLower() == "true".ToLower();
-                                        string savelog = GetAttribute(item, "save_log");
-                                        StackNode.SaveLogFile = savelog.ToLower() == "true".ToLower();
+                                        StackNode.AppExpertMode = GetAttribute(item, "expert_mode").ToLower() == "true".ToLower();
+                                        StackNode.AppOriginalFolder = GetAttribute(item, "original_folder").ToLower() == "true".ToLower();
+                                        StackNode.ShowDebugLog = GetAttribute(item, "debug").ToLower() == "true".ToLower();
+                                        StackNode.SaveLogFile = GetAttribute(item, "save_log").ToLower() == "true".ToLower();
                                     }
                                     continue;
                                 }
@@ -262,7 +258,7 @@ namespace GenericProjectCloner
                         {
                             if (xmlAttribute.Name.ToLower() == name.ToLower())
                             {
-                                return (xmlAttribute.Value.ToString());
+                                return xmlAttribute.Value;
                             }
                         }
                     }
