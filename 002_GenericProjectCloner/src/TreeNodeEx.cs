@@ -780,9 +780,8 @@ namespace GenericProjectCloner
                         {
                             relativePath = relativePath.Substring(1);
                         }
-                        // The extra "../" is never stripped here: line 691 has already turned
-                        // every "/" into the platform separator, so this check does not match on
-                        // Windows.
+                        // The prefix built above keeps its "/", so this strips the one extra "../"
+                        // it holds.
                         if (relativePath.StartsWith("../")) {
 
                             relativePath = relativePath.Substring(3);
